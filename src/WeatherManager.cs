@@ -341,6 +341,8 @@ public class WeatherManager : MonoBehaviour {
 		if (timeSinceLastUpdate > timeCooldown && !demo) {
 			RequestWeatherData();
 		}
+
+		SmoothMove(Time.deltaTime);
 	}
 
 	// Http Request for GPS Information
