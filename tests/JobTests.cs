@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using static World;
@@ -88,13 +92,13 @@ public class JobTests {
 	[Fact]
 	public void Service_failure_shows_an_error() {
 		using World w = new World(Hour());
-		System.IO.File.Delete(System.IO.Path.Combine(w.data, "forecasts", "1.csv"));
+		File.Delete(Path.Combine(w.data, "forecasts", "1.csv"));
 		w.Run(9);
 		Assert.Equal("Unable to retrieve weather data.", Text(w.ui.errorLabel));
 		Assert.False(w.ui.Texts.activeSelf);
 
 		w.Start();
-		System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9");
+		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
 		w.Run(9);
 		Assert.Equal("Unable to retrieve weather data.", Text(w.ui.errorLabel));
 	}
@@ -116,7 +120,7 @@ public class JobTests {
 		using World w = Loaded(Hour(day: true), Hour(day: false));
 		GameObject[] sunMoon = { w.manager.smBehavior.sunRays, w.manager.smBehavior.SunIcon, w.manager.smBehavior.MoonIcon };
 		Assert.Equal(new[] { true, true, false }, sunMoon.Select(o => o.activeSelf));
-		w.ui.timeLabel.GetComponent<TMPro.TextMeshPro>().text = "";
+		w.ui.timeLabel.GetComponent<TextMeshPro>().text = "";
 		w.Run(60);
 		Assert.Contains(Text(w.ui.timeLabel), new[] { DateTime.Now.ToString("hh:mm tt"), DateTime.Now.AddMinutes(-1).ToString("hh:mm tt") });
 		w.manager.NextWeather();

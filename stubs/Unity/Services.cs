@@ -40,7 +40,7 @@ namespace UnityEngine {
 	public static class Input {
 		static HashSet<object> pressed = new HashSet<object>();
 		static HashSet<object> down = new HashSet<object>();
-		public static LocationService location { get; set; } = new LocationService();
+		public static LocationService location { get; private set; } = new LocationService();
 
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetButtonDown(string buttonName) => down.Contains(buttonName);
