@@ -361,8 +361,8 @@ public class WeatherManager : MonoBehaviour {
 		
 		url += locationURL;
 		
-		// Coordinates are appended with the current culture's float format.
-		url += "q=" + lat + "," + lon;
+		// Coordinates are appended with a decimal point whatever the device's culture.
+		url += "q=" + lat.ToString (System.Globalization.CultureInfo.InvariantCulture) + "," + lon.ToString (System.Globalization.CultureInfo.InvariantCulture);
 		
 		url += "&apikey=" + APIkey;
 
@@ -411,7 +411,7 @@ public class WeatherManager : MonoBehaviour {
 			}
 			catch(Exception)
 			{
-				Dictionary<string,object> err = (Dictionary<string,object>)LittleJSON.Json.Deserialize (www.text);
+				Dictionary<string,object> err = LittleJSON.Json.Deserialize (www.text) as Dictionary<string,object>;
 				
 				ErrorMessage ("Unable to retrieve weather data.");
 			}
@@ -481,9 +481,10 @@ public class WeatherManager : MonoBehaviour {
 			}
 			catch(Exception)
 			{
-				Dictionary<string,object> err = (Dictionary<string,object>)LittleJSON.Json.Deserialize (www.text);
+				Dictionary<string,object> err = LittleJSON.Json.Deserialize (www.text) as Dictionary<string,object>;
 				
-				message = (string)err ["Message"];
+				if (err != null && err.ContainsKey ("Message"))
+					message = err ["Message"] as string;
 				
 				ErrorMessage ("Unable to retrieve weather data.");
 			}
@@ -602,7 +603,9 @@ public class WeatherManager : MonoBehaviour {
 
 		currSoundType = soundType;
 
-		StartCoroutine (FadeAmbientSound(soundType));
+		// One fade at a time: a newer one takes over the sources, so string based like TimeLeap.
+		StopCoroutine ("FadeAmbientSound");
+		StartCoroutine ("FadeAmbientSound", soundType);
 	}
 
 	IEnumerator FadeAmbientSound (AmbientSoundType soundType)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -35,7 +36,11 @@ public class JobTests {
 		using World w = new World(Hour());
 		Input.location.isEnabledByUser = true;
 		Input.location.lastData = new LocationInfo { latitude = 39.7f, longitude = -105f };
+		// A device whose culture writes decimal commas.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		w.Run(1);
+		CultureInfo.CurrentCulture = culture;
 		Assert.Equal("Denver, CO", Text(w.ui.locationLabel));
 
 		w.Start();
