@@ -411,8 +411,6 @@ public class WeatherManager : MonoBehaviour {
 			}
 			catch(Exception)
 			{
-				Dictionary<string,object> err = LittleJSON.Json.Deserialize (www.text) as Dictionary<string,object>;
-				
 				ErrorMessage ("Unable to retrieve weather data.");
 			}
 		}
@@ -731,7 +729,7 @@ public class WeatherManager : MonoBehaviour {
 
 			// Wrap the target hour into 0..24 before converting to a fraction of a day. Example:
 			// now 22:30, index 5 gives (27 % 24 + 0.5) / 24 = 0.1458.
-			UniStormSystem.startTime = (((float)System.DateTime.Now.Hour + (float)weatherIndex) % 24f + ((float)System.DateTime.Now.Minute / 60f)) / 24f;
+			UniStormSystem.startTime = ((System.DateTime.Now.Hour + weatherIndex) % 24f + (System.DateTime.Now.Minute / 60f)) / 24f;
 
 			// Restore a real-time day of 86400 seconds once the leap has landed on the target
 			// hour.
@@ -743,7 +741,7 @@ public class WeatherManager : MonoBehaviour {
 
 			yield return StartCoroutine(CloudSpeedTween (100f, (float)windSpeed [weatherIndex] * 3f, 0.75f));
 			
-			UniStormSystem.startTime = (((float)System.DateTime.Now.Hour + (float)weatherIndex) % 24f + ((float)System.DateTime.Now.Minute / 60f)) / 24f;
+			UniStormSystem.startTime = ((System.DateTime.Now.Hour + weatherIndex) % 24f + (System.DateTime.Now.Minute / 60f)) / 24f;
 						
 			UniStormSystem.dayLength = 86400f;
 		}
